@@ -5,6 +5,7 @@ using System.Text;
 using System.Linq.Expressions;
 using System.Collections;
 using System.Reflection;
+using Ignition.Linq;
 
 namespace Ignition.Reflection
 {

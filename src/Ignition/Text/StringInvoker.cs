@@ -8,6 +8,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using Ignition.Linq;
 
 using Microsoft.CSharp;
 
