@@ -45,7 +45,7 @@ namespace Ignition.Text
         {
             // Default references are the entry assembly's direct references plus the entry
             // assembly itself, by file name only.
-            return Assembly.GetEntryAssembly().GetReferencedAssemblies().Select(a => Path.GetFileName(a.CodeBase)).Append(Path.GetFileName(Assembly.GetEntryAssembly().CodeBase)).ToArray();
+            return Assembly.GetEntryAssembly().GetReferencedAssemblies().Select(a => a.Name + ".dll").Append(Path.GetFileName(Assembly.GetEntryAssembly().CodeBase)).ToArray();
         }
 
         public TDelegate Evaluate<TDelegate>(string code, string filename, params ParameterExpression[] parameters)
@@ -82,7 +82,7 @@ namespace Ignition.Text
                 };
                 var cr = provider.CompileAssemblyFromSource(cp, PreprocessSourceCode(cp, code, filename, parameters));
 
-                if (cr.Errors.Count > 0)
+                if (cr.Errors.HasErrors)
                     throw new CodeCompilationException(cr.Errors);
 
                 // The generated class is declared with no namespace, so it is found by the bare
