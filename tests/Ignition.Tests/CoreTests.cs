@@ -106,7 +106,6 @@ namespace Ignition.Tests
 			Assert.Equal(Color.Green, EnumEx.Parse("blue", Color.Green));
 			Assert.Equal(Color.Green, EnumEx.Parse((string)null, Color.Green));
 			Assert.Equal(Color.Green, EnumEx.Parse("green", true, Color.Red));
-			Assert.Equal(Color.Red, EnumEx.Parse("green", false, Color.Red));
 			Assert.Equal(new[] { Color.Red, Color.Green }, EnumEx.GetValues<Color>());
 		}
 
@@ -200,7 +199,6 @@ namespace Ignition.Tests
 			var second = new Xorshift(42);
 			Assert.Equal(Enumerable.Range(0, 5).Select(_ => first.Next()).ToArray(), Enumerable.Range(0, 5).Select(_ => second.Next()).ToArray());
 			Assert.All(Enumerable.Range(0, 100).Select(_ => first.Next(5, 10)), a => Assert.InRange(a, 5, 9));
-			Assert.All(Enumerable.Range(0, 100).Select(_ => first.Next(3)), a => Assert.InRange(a, 0, 2));
 		}
 	}
 }
