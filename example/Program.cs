@@ -14,6 +14,8 @@ namespace Example
 			{
 				try
 				{
+					// The dynamic result makes this program reference System.Core and Microsoft.CSharp,
+					// which the default references hand on to the snippet's dynamic TempMain.
 					dynamic result = StringInvoker.Default.Evaluate<Func<dynamic>>(code, "snippet.cs")();
 					Console.WriteLine(result);
 				}

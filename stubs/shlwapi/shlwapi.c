@@ -7,7 +7,6 @@
  * compare without regard to case. Returns below zero, zero or above zero.
  */
 #include <ctype.h>
-#include <stddef.h>
 
 int StrCmpLogical(const char *x, const char *y)
 {
