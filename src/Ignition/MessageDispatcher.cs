@@ -16,12 +16,16 @@ namespace Ignition
         {
             // The first thread to enumerate becomes the listener and drives the source; every
             // later caller waits on a handle and only sees the item the listener last moved to.
-            if (ListeningThread == null || Thread.CurrentThread == ListeningThread)
+            // The check and the claim share a lock so two first callers can't both become listeners.
+            bool listener;
+            lock (asyncHandles)
+                if (listener = ListeningThread == null || Thread.CurrentThread == ListeningThread)
+                    ListeningThread = Thread.CurrentThread;
+
+            if (listener)
             {
                 try
                 {
-                    ListeningThread = Thread.CurrentThread;
-
                     foreach (T item in source)
                     {
                         // Written before the handles are signalled so a woken waiter reads this

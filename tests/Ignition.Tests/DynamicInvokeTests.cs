@@ -14,6 +14,8 @@ namespace Ignition.Tests
 			public string Add(string x, string y) { return "string " + x + y; }
 			public string Pick(string x, int y) { return "int"; }
 			public string Pick(string x, DateTime y) { return "date"; }
+			public string Join(object x, string y) { return "object"; }
+			public string Join(string x, string y) { return "string"; }
 			public void Touch() { Calls++; }
 		}
 
@@ -26,6 +28,8 @@ namespace Ignition.Tests
 			Assert.Equal("int 5", target.InvokeMethod("Add", 2, 3));
 			// With a null argument the overload whose other parameters fit wins.
 			Assert.Equal("int", target.InvokeMethod("Pick", null, 1));
+			// An exact type ranks above one it is only assignable to.
+			Assert.Equal("string", target.InvokeMethod("Join", "a", null));
 
 			Assert.Equal("x", target.SetProperty("Name", "x"));
 			Assert.Equal("x", target.Name);

@@ -19,6 +19,8 @@ namespace Ignition.Tests
 
 			var code = "using System.Linq;\nclass Counter\n{\n\tpublic static int Sum(int n) { return Enumerable.Range(1, n).Sum(); }\n}\nreturn Counter.Sum(4);";
 			Assert.Equal(10, invoker.Evaluate<Func<object>>(code, "class.cs", references)());
+			// Only a line that starts with reference names an assembly.
+			Assert.Equal(2, invoker.Evaluate<Func<object>>("int preference = 2; return preference;", "word.cs", references)());
 
 			var error = Assert.Throws<StringInvoker.CodeCompilationException>(() => invoker.Evaluate<Func<object>>("return missing;", "broken.cs", references));
 			Assert.Contains("broken.cs(1,", error.Message);

@@ -24,10 +24,10 @@ namespace Ignition.Reflection
 
         #region Private Methods
         /// <summary>
-        /// Only the short type Name is used, without namespace, when building the cache key.
+        /// The namespace-qualified FullName is used when building the cache key.
         /// </summary>
         private static string GetTypeString(IEnumerable<Type> types) {
-            return types.Select(a => a.Name).Join(",");
+            return types.Select(a => a.FullName).Join(",");
         }
         #endregion
 
@@ -112,8 +112,8 @@ namespace Ignition.Reflection
                         .ToArray();
                 } else {
                     // With null arguments, only overloads with the same parameter count are
-                    // ranked. Each argument scores 0 if null or unrelated, 1 for an exact type and
-                    // 2 for an assignable type. The highest total wins, and on a tie the overload
+                    // ranked. Each argument scores 0 if null or unrelated, 2 for an exact type and
+                    // 1 for an assignable type. The highest total wins, and on a tie the overload
                     // listed first by GetMethods wins.
                     var m = methods.Select(a => new {
                             Key = a,
@@ -124,7 +124,7 @@ namespace Ignition.Reflection
                             Key = a.Key,
                             Parameters = a.Parameters.Select(p => p.ParameterType).ToArray()
                         })
-                        .OrderByDescending(a => a.Parameters.Select((p, i) => args[i] == null ? 0 : args[i].GetType() == p ? 1 : p.IsAssignableFrom(args[i].GetType()) ? 2 : 0).Sum())
+                        .OrderByDescending(a => a.Parameters.Select((p, i) => args[i] == null ? 0 : args[i].GetType() == p ? 2 : p.IsAssignableFrom(args[i].GetType()) ? 1 : 0).Sum())
                         .First();
                     method = m.Key;
                     types = m.Parameters;
@@ -133,8 +133,12 @@ namespace Ignition.Reflection
                 // Built from the overload's parameter types, so overloads are only known after
                 // resolution.
                 var key = Tuple.Create(source, name, GetTypeString(types));
-                if (members.ContainsKey(key))
-                    return (T)members[key].Invoke(self, args);
+                Func<object, object[], object> call;
+                // The cache is shared by all threads, so it is only read and written under its lock.
+                lock (members)
+                    members.TryGetValue(key, out call);
+                if (call != null)
+                    return (T)call.Invoke(self, args);
 
                 var inputs = Expression.Parameter(typeof(object[]));
                 // Arguments beyond the parameter count are dropped. A null element is replaced by
@@ -154,7 +158,10 @@ namespace Ignition.Reflection
                     expression = Expression.Convert(expression, typeof(object));
 
                 var lambda = Expression.Lambda<Func<object, object[], object>>(expression, argin, inputs);
-                return (T)(members[key] = lambda.Compile()).Invoke(self, args);
+                call = lambda.Compile();
+                lock (members)
+                    members[key] = call;
+                return (T)call.Invoke(self, args);
             } catch (InvalidOperationException ex) {
                 throw new System.MissingMethodException(name + " not found.", ex);
             }

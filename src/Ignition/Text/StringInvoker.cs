@@ -59,8 +59,8 @@ namespace Ignition.Text
                 throw new ArgumentException("type parameter TDelegate must be a Delegate type", "TDelegate");
 
             // The key holds the references array itself, so equal contents in a new array form a
-            // new key; TDelegate and parameters are not in the key either.
-            var args = Tuple.Create(code, filename, references);
+            // new key; parameters are not in the key either.
+            var args = Tuple.Create(code, filename, references, typeof(TDelegate));
 
             if (cache.ContainsKey(args))
                 return cache[args];
@@ -91,7 +91,9 @@ namespace Ignition.Text
             }
         }
 
-        private Dictionary<Tuple<string, string, string[]>, dynamic> cache = new Dictionary<Tuple<string, string, string[]>, dynamic>();
+        private static readonly HashSet<string> resolveFolders = new HashSet<string>();
+
+        private Dictionary<Tuple<string, string, string[], Type>, dynamic> cache = new Dictionary<Tuple<string, string, string[], Type>, dynamic>();
 
         private string PreprocessSourceCode(CompilerParameters cp, string source, string filename, IEnumerable<ParameterExpression> parameters)
         {
@@ -103,7 +105,7 @@ namespace Ignition.Text
             var flags = new HashSet<string>();
             var info = new Dictionary<string, string>();
             var regexUsing = new Regex("using\\s+[A-Za-z0-9\\._]+;", RegexOptions.Compiled);
-            var regexReference = new Regex("#?reference\\s+[\"']?(.*?)[\"']?;", RegexOptions.Compiled);
+            var regexReference = new Regex("^\\s*#?reference\\s+[\"']?(.*?)[\"']?;", RegexOptions.Compiled);
             // http://stackoverflow.com/questions/171480/regex-grabbing-values-between-quotation-marks
             var regexString = new Regex("((\"([^\"]|\\\\\")*?\")|('([^']|\\\\')*?')|(@\"([^\"]|\"\"|\\r|\\n)*?\"))", RegexOptions.Compiled);
             var regexClass = new Regex("\\b(class|namespace)\\b", RegexOptions.Compiled);
@@ -146,7 +148,8 @@ namespace Ignition.Text
                     cp.ReferencedAssemblies.Add(file);
 
                     // http://stackoverflow.com/questions/1373100/how-to-add-folder-to-assembly-search-path-at-runtime-in-net
-                    if (file.Contains("\\"))
+                    // One resolve handler per folder, however many snippets name it.
+                    if (file.Contains("\\") && resolveFolders.Add(Path.GetDirectoryName(file)))
                         AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => {
                             string file2 = Path.Combine(Path.GetDirectoryName(file), e.Name.Split(',').First() + ".dll");
 
