@@ -114,7 +114,7 @@ namespace Ignition.Collections
 					var newBuffer = new T[value];
 					// This becomes the new GapEnd, because the part after the gap stays flush with
 					// the end. For example, length 4, gap 1..3 and value 8 give 7.
-					var newGapStart = value - buffer.Length + GapEnd;
+					var newGapEnd = value - buffer.Length + GapEnd;
 					if (Count > 0)
 					{
 						Array.Copy(
@@ -130,11 +130,11 @@ namespace Ignition.Collections
 							buffer,
 							GapEnd,
 							newBuffer,
-							newGapStart,
-							value - newGapStart);
+							newGapEnd,
+							value - newGapEnd);
 					}
 					this.buffer = newBuffer;
-					GapEnd = newGapStart;
+					GapEnd = newGapEnd;
 				}
 				else
 				{
