@@ -60,16 +60,16 @@ namespace Ignition.Text
 
             // The key holds the references array itself, so equal contents in a new array form a
             // new key; parameters are not in the key either.
-            var args = Tuple.Create(code, filename, references, typeof(TDelegate));
+            var key = Tuple.Create(code, filename, references, typeof(TDelegate));
 
-            if (cache.ContainsKey(args))
-                return cache[args];
+            if (cache.ContainsKey(key))
+                return cache[key];
 
             var type = EvaluateInternal(code, filename, references, parameters);
 
             // The lambda forwards its parameters straight to TempMain, so their count, order and
             // types must match TDelegate.
-            return cache[args] = Expression.Lambda<TDelegate>(Expression.Call(type.GetMethod(MethodName), parameters), parameters).Compile();
+            return cache[key] = Expression.Lambda<TDelegate>(Expression.Call(type.GetMethod(MethodName), parameters), parameters).Compile();
         }
 
         // Uses the generated type and TempMain method (see above).
@@ -142,19 +142,19 @@ namespace Ignition.Text
 
                 else if ((m = regexReference.Match(str)).Success)
                 {
-                    string c = m.Groups[1].Value;
+                    string assemblyName = m.Groups[1].Value;
                     // References resolve next to the entry assembly, with .dll added when missing.
-                    string file = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), c.EndsWith(".dll") ? c : c + ".dll");
+                    string file = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), assemblyName.EndsWith(".dll") ? assemblyName : assemblyName + ".dll");
                     cp.ReferencedAssemblies.Add(file);
 
                     // http://stackoverflow.com/questions/1373100/how-to-add-folder-to-assembly-search-path-at-runtime-in-net
                     // One resolve handler per folder, however many snippets name it.
                     if (file.Contains("\\") && resolveFolders.Add(Path.GetDirectoryName(file)))
                         AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => {
-                            string file2 = Path.Combine(Path.GetDirectoryName(file), e.Name.Split(',').First() + ".dll");
+                            string dependency = Path.Combine(Path.GetDirectoryName(file), e.Name.Split(',').First() + ".dll");
 
-                            if (File.Exists(file2))
-                                return Assembly.LoadFile(file2);
+                            if (File.Exists(dependency))
+                                return Assembly.LoadFile(dependency);
                             else
                                 return null;
                         };
