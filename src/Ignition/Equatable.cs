@@ -22,7 +22,7 @@ namespace Ignition
                 .Where(a => a.CanRead && !a.GetIndexParameters().Any())
                 .Select(a => a.GetValue(obj, null))
                 .Select(a => a == null ? 0 : a.GetHashCode())
-                .Aggregate((from, i) => from ^ i);
+                .Aggregate((hash, next) => hash ^ next);
         }
         /// <summary>
         /// Determines whether the specified object is equal to this instance.

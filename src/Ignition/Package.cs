@@ -42,7 +42,7 @@ namespace Ignition
                                 Package = a.Package
                             }))
                         .DefaultIfEmpty()
-                        .Aggregate((from, a) => from != null && from.DateTime > a.DateTime ? from : a);
+                        .Aggregate((newest, a) => newest != null && newest.DateTime > a.DateTime ? newest : a);
                     // Returning null leaves the load to fail or to other handlers.
                     if (file == null)
                         return null;

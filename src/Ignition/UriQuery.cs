@@ -30,7 +30,7 @@ namespace Ignition
 
 		public override string ToString()
 		{
-			return String.Join("&", this.Where(_ => !String.IsNullOrEmpty(_.Key)).Select(_ => String.Concat(_.Key, "=", _.Value)).ToArray());
+			return String.Join("&", this.Where(pair => !String.IsNullOrEmpty(pair.Key)).Select(pair => String.Concat(pair.Key, "=", pair.Value)).ToArray());
 		}
 	}
 }

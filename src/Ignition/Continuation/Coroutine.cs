@@ -13,7 +13,7 @@ namespace Ignition.Continuation
 		public void Add(IEnumerable<int> coroutine)
 		{
 			// Yielding n resumes n+1 frames later, and 0 resumes on the next frame.
-			Add(coroutine.Select(_ => new WaitWhile(frames => frames < _)));
+			Add(coroutine.Select(wait => new WaitWhile(frames => frames < wait)));
 		}
 
 		public void Add(IEnumerable<WaitWhile> coroutine)
