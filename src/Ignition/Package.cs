@@ -71,9 +71,9 @@ namespace Ignition
         private Assembly Resolve(string name) {
             if (file.EntryFileNames.Contains(name)) {
                 // The whole entry is read into memory, then loaded from bytes.
-                using (var st = file[name].OpenReader(Password))
-                using (var m = new BinaryReader(st))
-                    return Assembly.Load(Ignition.Linq.EnumerableEx.Repeat(m).TakeWhile(a => a.BaseStream.Position < a.BaseStream.Length).SelectMany(a => a.ReadBytes((int)Math.Min(a.BaseStream.Length, int.MaxValue))).ToArray());
+                using (var stream = file[name].OpenReader(Password))
+                using (var reader = new BinaryReader(stream))
+                    return Assembly.Load(Ignition.Linq.EnumerableEx.Repeat(reader).TakeWhile(a => a.BaseStream.Position < a.BaseStream.Length).SelectMany(a => a.ReadBytes((int)Math.Min(a.BaseStream.Length, int.MaxValue))).ToArray());
             }
             return null;
         } 

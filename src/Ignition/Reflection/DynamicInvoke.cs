@@ -115,7 +115,7 @@ namespace Ignition.Reflection
                     // ranked. Each argument scores 0 if null or unrelated, 2 for an exact type and
                     // 1 for an assignable type. The highest total wins, and on a tie the overload
                     // listed first by GetMethods wins.
-                    var m = methods.Select(a => new {
+                    var best = methods.Select(a => new {
                             Key = a,
                             Parameters = a.GetParameters()
                         })
@@ -126,8 +126,8 @@ namespace Ignition.Reflection
                         })
                         .OrderByDescending(a => a.Parameters.Select((p, i) => args[i] == null ? 0 : args[i].GetType() == p ? 2 : p.IsAssignableFrom(args[i].GetType()) ? 1 : 0).Sum())
                         .First();
-                    method = m.Key;
-                    types = m.Parameters;
+                    method = best.Key;
+                    types = best.Parameters;
                 }
 
                 // Built from the overload's parameter types, so overloads are only known after
@@ -146,10 +146,10 @@ namespace Ignition.Reflection
                 var evals = types
                     .Take(Math.Min(types.Count, args.Length))
                     .Select((a, i) => Expression.Convert(Expression.Coalesce(Expression.ArrayIndex(inputs, Expression.Constant(i)), Expression.Default(a)), a));
-                var argin = Expression.Parameter(typeof(object));
+                var target = Expression.Parameter(typeof(object));
                 // The target is cast to the runtime type stored in the key, so a cached delegate
                 // only serves instances of that exact type.
-                Expression expression = Expression.Call(Expression.Convert(argin, source), method, evals);
+                Expression expression = Expression.Call(Expression.Convert(target, source), method, evals);
                 // Void methods return null, so every delegate has the same Func<object, object[],
                 // object> shape.
                 if (method.ReturnType == typeof(void))
@@ -157,13 +157,13 @@ namespace Ignition.Reflection
                 else
                     expression = Expression.Convert(expression, typeof(object));
 
-                var lambda = Expression.Lambda<Func<object, object[], object>>(expression, argin, inputs);
+                var lambda = Expression.Lambda<Func<object, object[], object>>(expression, target, inputs);
                 call = lambda.Compile();
                 lock (members)
                     members[key] = call;
                 return (T)call.Invoke(self, args);
             } catch (InvalidOperationException ex) {
-                throw new System.MissingMethodException(name + " not found.", ex);
+                throw new MissingMethodException(name + " not found.", ex);
             }
         }
         #endregion
