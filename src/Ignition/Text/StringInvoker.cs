@@ -62,14 +62,21 @@ namespace Ignition.Text
             // new key; parameters are not in the key either.
             var key = Tuple.Create(code, filename, references, typeof(TDelegate));
 
-            if (cache.ContainsKey(key))
-                return cache[key];
+            // Default is shared by all threads, so the cache is only read and written under its lock.
+            dynamic cached;
+            lock (cache)
+                cache.TryGetValue(key, out cached);
+            if (cached != null)
+                return cached;
 
             var type = EvaluateInternal(code, filename, references, parameters);
 
             // The lambda forwards its parameters straight to TempMain, so their count, order and
             // types must match TDelegate.
-            return cache[key] = Expression.Lambda<TDelegate>(Expression.Call(type.GetMethod(MethodName), parameters), parameters).Compile();
+            var compiled = Expression.Lambda<TDelegate>(Expression.Call(type.GetMethod(MethodName), parameters), parameters).Compile();
+            lock (cache)
+                cache[key] = compiled;
+            return compiled;
         }
 
         // Uses the generated type and TempMain method (see above).
@@ -148,16 +155,17 @@ namespace Ignition.Text
                     cp.ReferencedAssemblies.Add(file);
 
                     // http://stackoverflow.com/questions/1373100/how-to-add-folder-to-assembly-search-path-at-runtime-in-net
-                    // One resolve handler per folder, however many snippets name it.
-                    if (file.Contains("\\") && resolveFolders.Add(Path.GetDirectoryName(file)))
-                        AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => {
-                            string dependency = Path.Combine(Path.GetDirectoryName(file), e.Name.Split(',').First() + ".dll");
+                    // One resolve handler per folder, however many snippets name it, on any thread.
+                    lock (resolveFolders)
+                        if (file.Contains("\\") && resolveFolders.Add(Path.GetDirectoryName(file)))
+                            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => {
+                                string dependency = Path.Combine(Path.GetDirectoryName(file), e.Name.Split(',').First() + ".dll");
 
-                            if (File.Exists(dependency))
-                                return Assembly.LoadFile(dependency);
-                            else
-                                return null;
-                        };
+                                if (File.Exists(dependency))
+                                    return Assembly.LoadFile(dependency);
+                                else
+                                    return null;
+                            };
                 }
 
                 else
